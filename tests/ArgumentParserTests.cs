@@ -1,4 +1,3 @@
-using DortaVik;
 using Xunit;
 
 namespace DortaVik.Tests
